@@ -1,0 +1,13 @@
+using System;
+
+namespace Privivio.Data.Exceptions
+{
+    [Serializable]
+    public class SpecificationException: Exception
+    {
+        public SpecificationException(string typesDontMatch): base(typesDontMatch)
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Privivio.Data
+{
+    using Privivio.Data.Attributes;
+    using Privivio.Data.Querying;
+    [PrivivioDataService(true)]
+    public interface IDao<TContext> : IDao where TContext : IDaoContext
+    {
+        TContext Context { get; }
+    }
+}
