@@ -3,6 +3,10 @@ namespace Privivio.Data.Querying
     using Privivio.Data.Models;
     using System.Linq.Expressions;
 
+    public interface IJoinQuery
+    {
+    }
+
     public interface IJoinQuery<T1, T2, TKey, TSelect, TFinal> : IJoinQuery where T2 : class, IEntity, new() { 
         IJoinQuery Parent { get; set; }
         IJoinQuery Child { get; }

@@ -4,7 +4,7 @@ namespace Privivio.Data
     using Privivio.Data.Models;
     using Privivio.Data.Querying;
 #pragma warning disable CA1711 // Identifiers should not have incorrect suffix
-    [PrivivioDataService(true)]
+    [PrivivioDataServiceAttribute(true)]
     public interface IDao : IAsyncDisposable, IDisposable
 #pragma warning restore CA1711 // Identifiers should not have incorrect suffix
     {

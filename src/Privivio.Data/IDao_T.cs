@@ -2,7 +2,7 @@ namespace Privivio.Data
 {
     using Privivio.Data.Attributes;
     using Privivio.Data.Querying;
-    [PrivivioDataService(true)]
+    [PrivivioDataServiceAttribute(true)]
     public interface IDao<TContext> : IDao where TContext : IDaoContext
     {
         TContext Context { get; }

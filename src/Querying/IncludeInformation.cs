@@ -6,6 +6,11 @@ namespace Privivio.Data.Querying;
 
 public partial class IncludeInformation<TOrigin, TInclude> : IIncludeInformation<TInclude>
 {
+    public IncludeInformation(Expression<Func<TOrigin, TInclude>> includeExpression, bool asSplitQuery)
+    {
+        IncludeExpression = includeExpression;
+        AsSplitQuery = asSplitQuery;
+    }
 
     private Expression<Func<TOrigin, TInclude>> IncludeExpression { get; }
 

@@ -8,6 +8,12 @@ namespace Privivio.Data.Querying;
 /// </summary>
 public partial class OrderByData<T>
 {
+    public OrderByData(bool isDescending, Expression<Func<T, object>> expression)
+    {
+        IsDescending = isDescending;
+        Expression = expression;
+    }
+
     /// <summary>
     /// Expression of the current OrderBy/ThenBy
     /// </summary>

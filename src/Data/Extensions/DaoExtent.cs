@@ -340,9 +340,9 @@ namespace Privivio.Data.Extents
             ISpecification<T> spec,
             CancellationToken cancellationToken = default)
             where T: class, IEntity, new()
-            where TSelect: ISelectMapper<T, TSelect>, new()
+            where TMapper: ISelectMapper<T, TSelect>, new()
         {
-            var hydrator = new TSelect();
+            var hydrator = new TMapper();
             return dao.SelectFirstOrDefaultAsync<T, TSelect>(spec, hydrator.Mapper, cancellationToken);
         }
 
