@@ -29,18 +29,18 @@ public static class EntityMapper<TM> where TM : class, IEntity
         return destination;
     }
 
-    private static void MapIEntityProperties(TM parent, TM child, List<PropertyInfo> entityProperties, List<PropertyInfo> entityListProperties)
+    private static void MapIEntityProperties(TM origin, TM destination, List<PropertyInfo> entityProperties, List<PropertyInfo> entityListProperties)
     {
         foreach (var p in entityProperties)
         {
-            var value = p.GetValue(parent);
-            p.SetValue(child, value);
+            var value = p.GetValue(origin);
+            p.SetValue(destination, value);
         }
 
         foreach (var p in entityListProperties)
         {
-            var value = p.GetValue(parent);
-            p.SetValue(child, value);
+            var value = p.GetValue(origin);
+            p.SetValue(destination, value);
         }
     }
 }
