@@ -89,15 +89,15 @@ public static class SpecificationEvaluator<T> where T : IEntity
             : query.OrderBy(orderByData.Expression);
 
         // If there is a ThenBy or ThenByDescending
-        OrderByData<T>? thenByExpression = orderByData.ThenByData;
-        while (thenByExpression is not null)
+        OrderByData<T>? thenByData = orderByData.ThenByData;
+        while (thenByData is not null)
         {
             // Use the ThenBy or ThenByDescending depending on the data
-            result = thenByExpression.IsDescending
-                ? result.ThenByDescending(thenByExpression.Expression)
-                : result.ThenBy(thenByExpression.Expression);
+            result = thenByData.IsDescending
+                ? result.ThenByDescending(thenByData.Expression)
+                : result.ThenBy(thenByData.Expression);
 
-            thenByExpression = thenByExpression.ThenByData;
+            thenByData = thenByData.ThenByData;
         }
 
         // Return the ordered query
