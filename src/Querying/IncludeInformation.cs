@@ -20,7 +20,7 @@ public partial class IncludeInformation<TOrigin, TInclude> : IIncludeInformation
     public Expression<Func<TOrigin1, TInclude1>> GetExpression<TOrigin1, TInclude1>()
     {
         if (typeof(TOrigin) != typeof(TOrigin1))
-            throw new SpecificationException($"Types don't match");
+            throw new SpecificationException("Types don't match");
 
         if (typeof(TInclude) != typeof(TInclude1))
             throw new SpecificationException("Types don't match.");
